@@ -205,7 +205,7 @@ namespace Dropitem
             pickupIndex = PickupCatalog.FindPickupIndex(itemIndex);
             item_name = Util.GenerateColoredString(RoR2.Language.GetString(itemDef.nameToken), (Color32)PickupCatalog.GetPickupDef(pickupIndex).baseColor);
             //saftey checks
-            if (itemDef == RoR2Content.Items.CaptainDefenseMatrix || (itemDef.tier == ItemTier.NoTier && itemDef!= RoR2Content.Items.ExtraLifeConsumed && itemDef != DLC1Content.Items.ExtraLifeVoidConsumed && itemDef != DLC1Content.Items.FragileDamageBonusConsumed && itemDef != DLC1Content.Items.HealingPotionConsumed && itemDef != DLC1Content.Items.RegeneratingScrapConsumed))
+            if (NotDropable(itemDef))
             {
                 return $"{item_name}{error} is not dropable</color>";
             }
@@ -233,6 +233,10 @@ namespace Dropitem
                 return $"{green}Dropped {item_count} {item_name} from </color>{target_name}";
             }
             return $"{green}{sender_name} is dropping {item_count} {item_name} from </color>{target_name}";
+        }
+        public static bool NotDropable(ItemDef itemDef)
+        {
+            return itemDef == RoR2Content.Items.CaptainDefenseMatrix || (itemDef.tier == ItemTier.NoTier && itemDef!= RoR2Content.Items.ExtraLifeConsumed && itemDef != DLC1Content.Items.ExtraLifeVoidConsumed && itemDef != DLC1Content.Items.FragileDamageBonusConsumed && itemDef != DLC1Content.Items.HealingPotionConsumed && itemDef != DLC1Content.Items.RegeneratingScrapConsumed);
         }
         public static string BlockUser(NetworkUser sender, string[] args)
         {
