@@ -8,17 +8,14 @@ namespace BepInEx
     public class BepInPlugin : Attribute
     {
         public string Name;
-
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.Name = Name;
         }
     }
-
     public class BaseUnityPlugin : MonoBehaviour
     {
         protected Logging.ManualLogSource Logger;
-
         public BaseUnityPlugin()
         {
             Logger = new Logging.ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
@@ -31,12 +28,10 @@ namespace BepInEx.Logging
     public class ManualLogSource
     {
         private string sourceName;
-
         public ManualLogSource(string sourceName)
         {
             this.sourceName = sourceName;
         }
-
         public void LogInfo(object data) => Console.WriteLine($"[Info   :{sourceName}] {data}");
     }
 }

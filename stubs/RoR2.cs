@@ -12,12 +12,10 @@ namespace RoR2
     {
         public static Run instance;
     }
-
     public struct NetworkUserId
     {
         public int value;
     }
-
     public class NetworkUser : MonoBehaviour
     {
         public static List<NetworkUser> readOnlyInstancesList = new List<NetworkUser>();
@@ -27,9 +25,7 @@ namespace RoR2
         public CharacterMaster master = new CharacterMaster();
         public PlayerCharacterMasterController masterController;
         private CharacterBody body;
-
         public CharacterBody GetCurrentBody() => body;
-
         // A player joins, as in the game: a master with an empty inventory, and a body of its own.
         public static NetworkUser Join(string userName)
         {
@@ -43,41 +39,32 @@ namespace RoR2
             return user;
         }
     }
-
     public class CharacterMaster
     {
         public Inventory inventory = new Inventory();
     }
-
     public class CharacterBody : MonoBehaviour
     {
     }
-
     public class PlayerCharacterMasterController
     {
         public NetworkUser networkUser;
-
         public string GetDisplayName() => networkUser.userName;
     }
-
     public class LocalUser
     {
         public NetworkUser currentNetworkUser;
     }
-
     public static class LocalUserManager
     {
         public static List<LocalUser> readOnlyLocalUsersList = new List<LocalUser>();
-
         public static LocalUser GetFirstLocalUser() => readOnlyLocalUsersList.FirstOrDefault();
     }
-
     public class Inventory
     {
         public List<ItemIndex> itemAcquisitionOrder = new List<ItemIndex>();
         private Dictionary<ItemIndex, int> itemStacks = new Dictionary<ItemIndex, int>();
         private EquipmentIndex equipmentIndex = EquipmentIndex.None;
-
         public void GiveItem(ItemIndex itemIndex, int count = 1)
         {
             if (GetItemCount(itemIndex) == 0)
@@ -86,7 +73,6 @@ namespace RoR2
             }
             itemStacks[itemIndex] = GetItemCount(itemIndex) + count;
         }
-
         public void RemoveItem(ItemIndex itemIndex, int count = 1)
         {
             itemStacks[itemIndex] = Math.Max(0, GetItemCount(itemIndex) - count);
@@ -95,60 +81,48 @@ namespace RoR2
                 itemAcquisitionOrder.Remove(itemIndex);
             }
         }
-
         public int GetItemCount(ItemIndex itemIndex) => itemStacks.TryGetValue(itemIndex, out int count) ? count : 0;
         public EquipmentIndex GetEquipmentIndex() => equipmentIndex;
         public void SetEquipmentIndex(EquipmentIndex newEquipmentIndex) => equipmentIndex = newEquipmentIndex;
     }
-
     public enum ItemIndex { None = -1 }
     public enum EquipmentIndex { None = -1 }
     public enum ItemTier { Tier1, Tier2, Tier3, NoTier }
-
     public class PickupDef
     {
         public string nameToken;
         public Color baseColor;
     }
-
     public class ItemDef : PickupDef
     {
         public ItemIndex itemIndex;
         public ItemTier tier;
     }
-
     public class EquipmentDef : PickupDef
     {
         public EquipmentIndex equipmentIndex;
     }
-
     public static class ItemCatalog
     {
         private static List<ItemDef> itemDefs = new List<ItemDef>();
         private static Color[] tierColors = { new Color(1f, 1f, 1f), new Color(0.5f, 0.9f, 0.3f), new Color(0.9f, 0.3f, 0.3f), new Color(0.5f, 0.5f, 0.5f) };
-
         public static ItemDef GetItemDef(ItemIndex itemIndex) => itemDefs[(int)itemIndex];
-
         internal static ItemDef Add(string name, ItemTier tier)
         {
             itemDefs.Add(new ItemDef { itemIndex = (ItemIndex)itemDefs.Count, nameToken = Language.Add(name), tier = tier, baseColor = tierColors[(int)tier] });
             return itemDefs.Last();
         }
     }
-
     public static class EquipmentCatalog
     {
         private static List<EquipmentDef> equipmentDefs = new List<EquipmentDef>();
-
         public static EquipmentDef GetEquipmentDef(EquipmentIndex equipmentIndex) => equipmentDefs[(int)equipmentIndex];
-
         internal static EquipmentDef Add(string name)
         {
             equipmentDefs.Add(new EquipmentDef { equipmentIndex = (EquipmentIndex)equipmentDefs.Count, nameToken = Language.Add(name), baseColor = new Color(1f, 0.5f, 0f) });
             return equipmentDefs.Last();
         }
     }
-
     public static class RoR2Content
     {
         public static class Items
@@ -158,13 +132,11 @@ namespace RoR2
             public static ItemDef CaptainDefenseMatrix = ItemCatalog.Add("Defensive Microbots", ItemTier.Tier3);
             public static ItemDef ExtraLifeConsumed = ItemCatalog.Add("Dio's Best Friend (Consumed)", ItemTier.NoTier);
         }
-
         public static class Equipment
         {
             public static EquipmentDef Scanner = EquipmentCatalog.Add("Radar Scanner");
         }
     }
-
     public static class DLC1Content
     {
         public static class Items
@@ -175,13 +147,10 @@ namespace RoR2
             public static ItemDef RegeneratingScrapConsumed = ItemCatalog.Add("Regenerating Scrap (Consumed)", ItemTier.NoTier);
         }
     }
-
     public static class Language
     {
         private static Dictionary<string, string> english = new Dictionary<string, string>();
-
         public static string GetString(string token) => english[token];
-
         internal static string Add(string name)
         {
             string token = "TOKEN_" + english.Count;
@@ -189,19 +158,16 @@ namespace RoR2
             return token;
         }
     }
-
     public struct PickupIndex
     {
         internal PickupDef pickupDef;
     }
-
     public static class PickupCatalog
     {
         public static PickupIndex FindPickupIndex(ItemIndex itemIndex) => new PickupIndex { pickupDef = ItemCatalog.GetItemDef(itemIndex) };
         public static PickupIndex FindPickupIndex(EquipmentIndex equipmentIndex) => new PickupIndex { pickupDef = EquipmentCatalog.GetEquipmentDef(equipmentIndex) };
         public static PickupDef GetPickupDef(PickupIndex pickupIndex) => pickupIndex.pickupDef;
     }
-
     public static class PickupDropletController
     {
         public static void CreatePickupDroplet(PickupIndex pickupIndex, Vector3 position, Vector3 velocity)
@@ -209,12 +175,10 @@ namespace RoR2
             Debug.Log($"droplet: {Language.GetString(pickupIndex.pickupDef.nameToken)} from {position}");
         }
     }
-
     public static class Util
     {
         public static string GenerateColoredString(string str, Color32 color) => $"<color=#{color.r:X2}{color.g:X2}{color.b:X2}>{str}</color>";
     }
-
     public static class Chat
     {
         public class UserChatMessage
@@ -223,25 +187,20 @@ namespace RoR2
             public string text;
             public override string ToString() => $"{sender?.name}: {text}";
         }
-
         public class SimpleChatMessage
         {
             public string baseToken;
             public override string ToString() => baseToken;
         }
-
         public static void SendBroadcastChat(object message) => Debug.Log("chat: " + message);
     }
-
     public enum ConVarFlags { ExecuteOnServer, SenderMustBeServer }
-
     public class ConCommandAttribute : Attribute
     {
         public string commandName;
         public ConVarFlags flags;
         public string helpText;
     }
-
     public struct ConCommandArgs
     {
         public NetworkUser sender;
@@ -249,23 +208,19 @@ namespace RoR2
         public int Count => userArgs.Count;
         public string this[int i] => userArgs[i];
     }
-
     public class Console
     {
         public static Console instance;
-
         public struct CmdSender
         {
             public NetworkUser networkUser;
         }
-
         // Splits a typed line into words (double quotes keep words together) and runs it through the RunCmd hooks.
         public void SubmitCmd(NetworkUser sender, string cmd)
         {
             List<string> words = Regex.Matches(cmd, "\"([^\"]*)\"|\\S+").Cast<Match>().Select(match => match.Groups[1].Success ? match.Groups[1].Value : match.Value).ToList();
             On.RoR2.Console.Hooked((self, cmdSender, name, args) => self.RunCmd(cmdSender, name, args))(this, new CmdSender { networkUser = sender }, words[0], words.Skip(1).ToList());
         }
-
         private void RunCmd(CmdSender sender, string concommandName, List<string> userArgs)
         {
             string game = typeof(Console).Assembly.GetName().Name;
@@ -281,7 +236,6 @@ namespace RoR2
             }
             command.Invoke(null, new object[] { new ConCommandArgs { sender = sender.networkUser, userArgs = userArgs } });
         }
-
         [ConCommand(commandName = "say")]
         private static void CCSay(ConCommandArgs args)
         {
@@ -296,9 +250,7 @@ namespace On.RoR2
     {
         public delegate void orig_RunCmd(global::RoR2.Console self, global::RoR2.Console.CmdSender sender, string concommandName, List<string> userArgs);
         public delegate void hook_RunCmd(orig_RunCmd orig, global::RoR2.Console self, global::RoR2.Console.CmdSender sender, string concommandName, List<string> userArgs);
-
         public static event hook_RunCmd RunCmd;
-
         // Wraps orig in each hook added, the last one outermost, each running the next as its orig.
         internal static orig_RunCmd Hooked(orig_RunCmd orig)
         {

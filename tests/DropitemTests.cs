@@ -1,139 +1,102 @@
-using RoR2;
-using System;
-using System.IO;
+using System.Diagnostics;
 using System.Text.RegularExpressions;
-using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 
 public class DropitemTests
 {
-    private static readonly string loaded;
-    private readonly NetworkUser host = Join("Host");
-    private readonly NetworkUser bob = Join("Bob");
-    static DropitemTests()
+    // What the example, the plugin's host, prints for these lines.
+    private static string Play(params string[] lines)
     {
-        NetworkServer.active = true;
-        Run.instance = new Run();
-        RoR2.Console.instance = new RoR2.Console();
-        loaded = Printed(() => new GameObject().AddComponent<Dropitem.Dropitem>());
-    }
-    public DropitemTests()
-    {
-        NetworkUser.readOnlyInstancesList.RemoveRange(0, NetworkUser.readOnlyInstancesList.Count - 2);
-        LocalUserManager.readOnlyLocalUsersList.Clear();
-        LocalUserManager.readOnlyLocalUsersList.Add(new LocalUser { currentNetworkUser = host });
-    }
-    private static NetworkUser Join(string name)
-    {
-        NetworkUser user = NetworkUser.Join(name);
-        foreach (ItemDef item in new[] { RoR2Content.Items.ScrapGreen, RoR2Content.Items.CaptainDefenseMatrix, RoR2Content.Items.ExtraLifeConsumed })
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", "example.dll") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        using (Process example = Process.Start(start))
         {
-            user.master.inventory.GiveItem(item.itemIndex);
+            example.StandardInput.Write(string.Join("\n", lines) + "\n");
+            example.StandardInput.Close();
+            return example.StandardOutput.ReadToEnd();
         }
-        user.master.inventory.GiveItem(RoR2Content.Items.Syringe.itemIndex, 40);
-        user.master.inventory.SetEquipmentIndex(RoR2Content.Equipment.Scanner.equipmentIndex);
-        return user;
     }
-    // What a console line typed by the user (null: the server's own console) prints, once every frame it started has run.
-    private static string Type(NetworkUser user, string line)
+    private static int Count(string pattern, string printed)
     {
-        return Printed(() => RoR2.Console.instance.SubmitCmd(user, line));
-    }
-    private static string Say(NetworkUser user, string text)
-    {
-        return Type(user, $"say \"{text}\"");
-    }
-    private static string Printed(Action action)
-    {
-        StringWriter output = new StringWriter();
-        System.Console.SetOut(output);
-        action();
-        while (GameObject.Step())
-        {
-        }
-        return output.ToString();
-    }
-    private static int Count(NetworkUser user, ItemDef item)
-    {
-        return user.master.inventory.GetItemCount(item.itemIndex);
+        return Regex.Matches(printed, Regex.Escape(pattern)).Count;
     }
     [Fact]
     public void LoadingLogsThroughTheLogger()
     {
-        Assert.Contains("[Info   :Dropitem] dropitem loaded", loaded);
+        Assert.Equal("[Info   :Dropitem] dropitem loaded\n", Play());
     }
     [Fact]
     public void ChatThatIsNoCommandReachesSayUnchanged()
     {
-        Assert.Equal("chat: Bob: hello world" + Environment.NewLine, Say(bob, "hello world"));
-        Assert.Equal("chat: Bob: /dance now" + Environment.NewLine, Say(bob, "/dance now"));
+        Assert.EndsWith("loaded\nchat: Bob: hello world\nchat: Bob: /dance now\n", Play("Bob say \"hello world\"", "Bob say \"/dance now\""));
     }
     [Fact]
     public void DropDropsTheItemFromTheSender()
     {
-        string printed = Say(bob, "/d scrapg");
-        Assert.Contains($"droplet: Item Scrap, Green from {bob.GetCurrentBody().transform.position}", printed);
+        string printed = Play("Bob say \"/d scrapg\"", "Bob say \"/d scrapg\"");
+        Assert.Contains("droplet: Item Scrap, Green from (2, 0, 0)", printed);
         Assert.Contains("Dropped 1 <color=#7FE54C>Item Scrap, Green</color> from </color><color=#AAE6F0>Bob", printed);
-        Assert.Equal(0, Count(bob, RoR2Content.Items.ScrapGreen));
+        Assert.Contains("Could not find item '<color=#ff4646>scrapg", printed);
     }
     [Fact]
     public void DropFromAnotherPlayerDropsAtMostThirty()
     {
-        string printed = Say(host, "/dropitem syringe Bob");
-        Assert.Equal(30, Regex.Matches(printed, "droplet: Soldier's Syringe").Count);
-        Assert.Contains("Host</color> is dropping 30", printed);
-        Assert.Equal(10, Count(bob, RoR2Content.Items.Syringe));
+        string printed = Play("Host say \"/dropitem syringe Bob\"", "Host say \"/d syringe 1\"");
+        Assert.Contains("Host</color> is dropping 30 ", printed);
+        Assert.Contains("Host</color> is dropping 2 ", printed);
+        Assert.Equal(32, Count("droplet: Soldier's Syringe", printed));
     }
     [Fact]
     public void DropHelpsAndRefuses()
     {
-        Assert.Contains("/d itemname playername", Type(bob, "say /d"));
-        Assert.Contains("/d itemname playername", Say(bob, "/d help"));
-        Assert.Contains("Could not find specified </color>player", Say(bob, "/d scrapg Zed"));
-        Assert.Contains("Could not find item '<color=#ff4646>hoof", Say(bob, "/d hoof"));
-        Assert.Contains("Defensive Microbots</color><color=#FF8282> is not dropable", Say(bob, "/d microbots"));
-        Assert.Equal(1, Count(bob, RoR2Content.Items.CaptainDefenseMatrix));
-        Assert.Contains("droplet: Dio's Best Friend (Consumed)", Say(bob, "/d dio"));
+        string printed = Play("Bob say /d", "Bob say \"/d help\"", "Bob say \"/d scrapg Zed\"", "Bob say \"/d hoof\"", "Bob say \"/d microbots\"", "Bob say \"/d dio\"");
+        Assert.Equal(2, Count("/d itemname playername", printed));
+        Assert.Contains("player<color=#FF8282> '<color=#ff4646>Zed", printed);
+        Assert.Contains("Could not find item '<color=#ff4646>hoof", printed);
+        Assert.Contains("Defensive Microbots</color><color=#FF8282> is not dropable", printed);
+        Assert.DoesNotContain("droplet: Defensive Microbots", printed);
+        Assert.Contains("droplet: Dio's Best Friend (Consumed)", printed);
     }
     [Fact]
     public void DropEquipmentThenRefusesWhenNoneIsLeft()
     {
-        Assert.Contains("droplet: Radar Scanner", Say(bob, "/d equip"));
-        Assert.Contains("Target does not have an", Say(bob, "/d e"));
-        Assert.Contains("droplet: Radar Scanner", Say(host, "/d radar"));
+        string printed = Play("Bob say \"/d equip\"", "Bob say \"/d e\"", "Host say \"/d radar\"");
+        Assert.Equal(2, Count("droplet: Radar Scanner", printed));
+        Assert.Contains("Target does not have an", printed);
     }
     [Fact]
     public void DropAllDropsEveryDropableItemThenTheEquipment()
     {
-        string printed = Say(host, "/d all Bob");
+        string printed = Play("Host say \"/d all Bob\"", "Bob say \"/d e\"");
         Assert.Contains("Host</color> is dropping all items from </color><color=#AAE6F0>Bob", printed);
-        Assert.Equal(43, Regex.Matches(printed, "droplet: ").Count);
-        Assert.EndsWith($"droplet: Radar Scanner from {host.GetCurrentBody().transform.position}" + Environment.NewLine, printed);
-        Assert.Equal(new[] { RoR2Content.Items.CaptainDefenseMatrix.itemIndex }, bob.master.inventory.itemAcquisitionOrder);
+        Assert.Equal(35, Count("droplet: ", printed));
+        Assert.DoesNotContain("droplet: Defensive Microbots", printed);
+        Assert.Contains("droplet: Radar Scanner from (1, 0, 0)\nchat: Bob: /d e\nchat: <color=#FF8282>Target does not have an", printed);
     }
     [Fact]
     public void BlockTogglesAndBlockedPlayersCannotDrop()
     {
-        Assert.Contains("Blocked <color=#AAE6F0>Bob", Say(host, "/block Bob"));
-        Assert.Contains("You are blocked", Say(bob, "/d scrapg"));
-        Assert.Contains("Unblocked <color=#AAE6F0>Bob", Say(host, "/unblock Bob"));
-        Assert.Contains("droplet: Item Scrap, Green", Say(bob, "/d scrapg"));
+        string printed = Play("Host say \"/block Bob\"", "Bob say \"/d scrapg\"", "Host say \"/unblock Bob\"", "Bob say \"/d scrapg\"");
+        Assert.Contains("Blocked <color=#AAE6F0>Bob", printed);
+        Assert.Contains("You are blocked", printed);
+        Assert.Contains("Unblocked <color=#AAE6F0>Bob", printed);
+        Assert.Equal(1, Count("droplet: Item Scrap, Green", printed));
     }
     [Fact]
     public void BlockHelpsAndRefusesNonHostSelfAndUnknownPlayers()
     {
-        Assert.Contains("/block playername", Type(host, "say /block"));
-        Assert.Contains("Sender is not host", Say(bob, "/b Host"));
-        Assert.Contains("Can not block self", Say(host, "/blockuser Host"));
-        Assert.Contains("Could not find specified </color>player", Say(host, "/block Zed"));
+        string printed = Play("Host say /block", "Bob say \"/b Host\"", "Host say \"/blockuser Host\"", "Host say \"/block Zed\"");
+        Assert.Contains("/block playername", printed);
+        Assert.Contains("Sender is not host", printed);
+        Assert.Contains("Can not block self", printed);
+        Assert.Contains("player<color=#FF8282> '<color=#ff4646>Zed", printed);
     }
     [Fact]
     public void ConsoleCommandsDropAndBlockThroughTheLog()
     {
-        Assert.Contains("Host</color> is dropping 1", Type(host, "dropitem scrapg 1"));
-        Assert.Equal(0, Count(bob, RoR2Content.Items.ScrapGreen));
-        Assert.Contains("Error: Requires at least 1 argument", Type(host, "dropitem"));
-        Assert.Contains("Blocked <color=#AAE6F0>Bob", Type(host, "blockuser Bob"));
+        string printed = Play("Host dropitem scrapg 1", "Host dropitem", "Host blockuser Bob", "Bob dropitem scrapg");
+        Assert.Contains("Host</color> is dropping 1 <color=#7FE54C>Item Scrap, Green", printed);
+        Assert.Contains("Error: Requires at least 1 argument", printed);
+        Assert.Contains("Blocked <color=#AAE6F0>Bob", printed);
+        Assert.Contains("You are blocked", printed);
     }
 }
