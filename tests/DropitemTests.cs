@@ -99,4 +99,11 @@ public class DropitemTests
         Assert.Contains("Blocked <color=#AAE6F0>Bob", printed);
         Assert.Contains("You are blocked", printed);
     }
+    [Fact]
+    public void ServerConsoleDropsFromTheNamedPlayersBody()
+    {
+        string printed = Play("dropitem scrapg Bob");
+        Assert.Contains("droplet: Item Scrap, Green from (2, 0, 0)", printed);
+        Assert.Contains("Server</color> is dropping 1 ", printed);
+    }
 }

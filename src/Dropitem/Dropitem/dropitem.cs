@@ -111,8 +111,7 @@ namespace Dropitem
         public const string bold    = "<color=#ff4646>";
         public static string Drop_item(NetworkUser sender, string[] args)
         {
-            NetworkUserId sid = sender.id;
-            if (blockedUserIds.Contains(sid))
+            if (sender != null && blockedUserIds.Contains(sender.id))
             {
                 return $"{error}You are blocked from dropping items</color>";
             }
@@ -131,9 +130,9 @@ namespace Dropitem
             {
                 return $"{bold}ERROR: null inventory</color>";
             }
-            Transform cameratransform = sender.GetCurrentBody().gameObject.transform;
+            Transform cameratransform = (sender ?? target).GetCurrentBody().gameObject.transform;
             string target_name = $"{player}{target.masterController.GetDisplayName()}</color>";
-            string sender_name = $"{player}{sender.masterController.GetDisplayName()}</color>";
+            string sender_name = $"{player}{sender?.masterController.GetDisplayName() ?? "Server"}</color>";
             PickupIndex pickupIndex;
             string item_name;
             EquipmentIndex equipmentIndex = EquipmentIndex.None;
@@ -240,7 +239,7 @@ namespace Dropitem
         }
         public static string BlockUser(NetworkUser sender, string[] args)
         {
-            if (LocalUserManager.GetFirstLocalUser().currentNetworkUser != sender)
+            if (LocalUserManager.GetFirstLocalUser()?.currentNetworkUser != sender)
             {
                 return $"{error}Sender is not host</color>";
             }
