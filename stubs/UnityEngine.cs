@@ -28,7 +28,7 @@ namespace UnityEngine
         // Steps one frame: FixedUpdate on each live component that has one; false when none ran.
         public static bool Step()
         {
-            components.RemoveAll(component => component.gameObject.destroyed);
+            components.RemoveAll(component => component.destroyed || component.gameObject.destroyed);
             return components.ToList().Count(component => Send(component, "FixedUpdate")) > 0;
         }
         private static bool Send(Component component, string message)
