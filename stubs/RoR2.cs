@@ -26,7 +26,7 @@ namespace RoR2
         public PlayerCharacterMasterController masterController;
         private CharacterBody body;
         public CharacterBody GetCurrentBody() => body;
-        // A player joins, as in the game: a master with an empty inventory, and a body of its own.
+        // A player joins with an empty inventory and a body of its own.
         public static NetworkUser Join(string userName)
         {
             NetworkUser user = new GameObject { name = userName }.AddComponent<NetworkUser>();
@@ -75,7 +75,7 @@ namespace RoR2
         }
         public void RemoveItem(ItemIndex itemIndex, int count = 1)
         {
-            itemStacks[itemIndex] = Math.Max(0, GetItemCount(itemIndex) - count);
+            itemStacks[itemIndex] -= count;
             if (itemStacks[itemIndex] == 0)
             {
                 itemAcquisitionOrder.Remove(itemIndex);
