@@ -1,4 +1,4 @@
-// The host's part: the stand-in game with two players and Dropitem loaded; runs "<player> <console line>" from standard input.
+// The host's part: the stand-in game with three players, Carl spectating, and Dropitem loaded; runs "<player> <console line>" from standard input.
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -15,6 +15,7 @@ foreach (string name in new[] { "Host", "Bob" })
     inventory.GiveItem(RoR2Content.Items.ExtraLifeConsumed.itemIndex);
     inventory.SetEquipmentIndex(RoR2Content.Equipment.Scanner.equipmentIndex);
 }
+NetworkUser.Join("Carl").body = null;
 LocalUserManager.readOnlyLocalUsersList.Add(new LocalUser { currentNetworkUser = NetworkUser.readOnlyInstancesList[0] });
 new GameObject { name = "BepInEx" }.AddComponent<Dropitem.Dropitem>();
 for (string line; (line = System.Console.ReadLine()) != null;)

@@ -24,7 +24,7 @@ namespace RoR2
         public string userName;
         public CharacterMaster master = new CharacterMaster();
         public PlayerCharacterMasterController masterController;
-        private CharacterBody body;
+        public CharacterBody body;
         public CharacterBody GetCurrentBody() => body;
         // A player joins with an empty inventory and a body of its own.
         public static NetworkUser Join(string userName)

@@ -48,12 +48,13 @@ public class DropitemTests
     [Fact]
     public void DropHelpsAndRefuses()
     {
-        string printed = Play("Bob say /d", "Bob say \"/d help\"", "Bob say \"/d scrapg Zed\"", "Bob say \"/d hoof\"", "Bob say \"/d microbots\"", "Bob say \"/d dio\"");
+        string printed = Play("Bob say /d", "Bob say \"/d help\"", "Bob say \"/d scrapg Zed\"", "Bob say \"/d hoof\"", "Bob say \"/d microbots\"", "Bob say \"/d dio\"", "Carl say \"/d syringe Bob\"");
         Assert.Equal(2, Count("/d itemname playername", printed));
         Assert.Contains("player<color=#FF8282> '<color=#ff4646>Zed", printed);
         Assert.Contains("Could not find item '<color=#ff4646>hoof", printed);
         Assert.Contains("Defensive Microbots</color><color=#FF8282> is not dropable", printed);
         Assert.Contains("droplet: Dio's Best Friend (Consumed)", printed);
+        Assert.Contains("Can not drop items while dead", printed);
     }
     [Fact]
     public void DropEquipmentThenRefusesWhenNoneIsLeft()

@@ -130,7 +130,11 @@ namespace Dropitem
             {
                 return $"{bold}ERROR: null inventory</color>";
             }
-            Transform cameratransform = (sender ?? target).GetCurrentBody().gameObject.transform;
+            Transform cameratransform = (sender ?? target).GetCurrentBody()?.gameObject.transform;
+            if (cameratransform == null)
+            {
+                return $"{error}Can not drop items while dead</color>";
+            }
             string target_name = $"{player}{target.masterController.GetDisplayName()}</color>";
             string sender_name = $"{player}{sender?.masterController.GetDisplayName() ?? "Server"}</color>";
             PickupIndex pickupIndex;
