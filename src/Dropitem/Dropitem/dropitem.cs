@@ -185,7 +185,7 @@ namespace Dropitem
                     }
                 }
                 pickupIndex = PickupCatalog.FindPickupIndex(equipmentIndex);
-                item_name = Util.GenerateColoredString(RoR2.Language.GetString(EquipmentCatalog.GetEquipmentDef(equipmentIndex).nameToken), (Color32)PickupCatalog.GetPickupDef(pickupIndex).baseColor);
+                item_name = Util.GenerateColoredString(RoR2.Language.GetString(EquipmentCatalog.GetEquipmentDef(equipmentIndex).nameToken), PickupCatalog.GetPickupDef(pickupIndex).baseColor);
                 if (equipmentIndex != inventory.GetEquipmentIndex())
                 {
                     return $"{error}Target does not have </color>{bold}{item_name}</color>";
@@ -206,7 +206,7 @@ namespace Dropitem
             }
             itemDef = ItemCatalog.GetItemDef(itemIndex);
             pickupIndex = PickupCatalog.FindPickupIndex(itemIndex);
-            item_name = Util.GenerateColoredString(RoR2.Language.GetString(itemDef.nameToken), (Color32)PickupCatalog.GetPickupDef(pickupIndex).baseColor);
+            item_name = Util.GenerateColoredString(RoR2.Language.GetString(itemDef.nameToken), PickupCatalog.GetPickupDef(pickupIndex).baseColor);
             //saftey checks
             if (NotDropable(itemDef))
             {
@@ -219,7 +219,7 @@ namespace Dropitem
             }
             if (item_count > 1)
             {
-                item_name += Util.GenerateColoredString("s", (Color32)PickupCatalog.GetPickupDef(pickupIndex).baseColor);
+                item_name += Util.GenerateColoredString("s", PickupCatalog.GetPickupDef(pickupIndex).baseColor);
             }
             if (item_count > 30)
             {
