@@ -259,10 +259,10 @@ namespace Dropitem
             NetworkUserId target_id = target.id;
             if (blockedUserIds.Remove(target_id))
             {
-                return $"{green}Unblocked <color=#AAE6F0>{target.masterController.GetDisplayName()}</color></color>";
+                return $"{green}Unblocked {player}{target.masterController.GetDisplayName()}</color></color>";
             }
             blockedUserIds.Add(target_id);
-            return $"{green}Blocked <color=#AAE6F0>{target.masterController.GetDisplayName()}</color></color>";
+            return $"{green}Blocked {player}{target.masterController.GetDisplayName()}</color></color>";
         }
         [ConCommand(commandName = "dropitem", flags = ConVarFlags.ExecuteOnServer, helpText = "Drops the specified quantities of an item from a player. Requires at least 1 argument: dropitem {localised_object_name} ({PlayerID:self}|{Playername})")]
         private static void CCDIDropItem(ConCommandArgs args)
