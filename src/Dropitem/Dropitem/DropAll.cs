@@ -6,11 +6,11 @@ namespace Dropitem
     class DropAll : MonoBehaviour
     {
         private NetworkUser target;
-        private Transform cameratransform;
-        public void Assign(NetworkUser target, NetworkUser sender, Transform cameratransform)
+        private Transform bodytransform;
+        public void Assign(NetworkUser target, NetworkUser sender, Transform bodytransform)
         {
             this.target = target;
-            this.cameratransform = cameratransform;
+            this.bodytransform = bodytransform;
         }
         private void FixedUpdate()
         {
@@ -33,7 +33,7 @@ namespace Dropitem
         }
         private void Drop(PickupIndex pickupIndex)
         {
-            PickupDropletController.CreatePickupDroplet(pickupIndex, cameratransform.position, (Vector3.up * 15f) + (cameratransform.forward * 7f));
+            PickupDropletController.CreatePickupDroplet(pickupIndex, bodytransform.position, (Vector3.up * 15f) + (bodytransform.forward * 7f));
         }
     }
 }

@@ -130,8 +130,8 @@ namespace Dropitem
             {
                 return $"{bold}ERROR: null inventory</color>";
             }
-            Transform cameratransform = (sender ?? target).GetCurrentBody()?.gameObject.transform;
-            if (cameratransform == null)
+            Transform bodytransform = (sender ?? target).GetCurrentBody()?.gameObject.transform;
+            if (bodytransform == null)
             {
                 return $"{error}Can not drop items while dead</color>";
             }
@@ -150,7 +150,7 @@ namespace Dropitem
                     name = "DropAll"
                 };
                 DropAll handler = gameObject.AddComponent<DropAll>();
-                handler.Assign(target, sender, cameratransform);
+                handler.Assign(target, sender, bodytransform);
                 if (target == sender)
                 {
                     return $"{green}Dropping all items from </color>{target_name}";
@@ -192,7 +192,7 @@ namespace Dropitem
                 }
                 else
                 {
-                    PickupDropletController.CreatePickupDroplet(pickupIndex, cameratransform.position, (Vector3.up * 15f) + (cameratransform.forward * 7f));
+                    PickupDropletController.CreatePickupDroplet(pickupIndex, bodytransform.position, (Vector3.up * 15f) + (bodytransform.forward * 7f));
                     inventory.SetEquipmentIndex(EquipmentIndex.None);
                     if (target == sender)
                     {
@@ -228,7 +228,7 @@ namespace Dropitem
 
             for (int i = 0; i < item_count; i++)
             {
-                PickupDropletController.CreatePickupDroplet(pickupIndex, cameratransform.position, (Vector3.up * 15f) + (cameratransform.forward * 7f));
+                PickupDropletController.CreatePickupDroplet(pickupIndex, bodytransform.position, (Vector3.up * 15f) + (bodytransform.forward * 7f));
             }
             inventory.RemoveItem(itemIndex, item_count);
             if (target == sender)
