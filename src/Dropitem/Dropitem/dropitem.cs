@@ -49,8 +49,8 @@ namespace Dropitem
                         });
                         return;
                     }
-                    string war = ItemCommand.Drop_item(sender.networkUser, given_args);
-                    if (war == null)
+                    string reply = ItemCommand.Drop_item(sender.networkUser, given_args);
+                    if (reply == null)
                     {
                         Chat.SendBroadcastChat(new Chat.SimpleChatMessage
                         {
@@ -61,7 +61,7 @@ namespace Dropitem
                     {
                         Chat.SendBroadcastChat(new Chat.SimpleChatMessage
                         {
-                            baseToken = war
+                            baseToken = reply
                         });
                     }
                     return;
@@ -81,8 +81,8 @@ namespace Dropitem
                         });
                         return;
                     }
-                    string war = ItemCommand.BlockUser(sender.networkUser, given_args);
-                    if (war == null)
+                    string reply = ItemCommand.BlockUser(sender.networkUser, given_args);
+                    if (reply == null)
                     {
                         Chat.SendBroadcastChat(new Chat.SimpleChatMessage
                         {
@@ -93,7 +93,7 @@ namespace Dropitem
                     {
                         Chat.SendBroadcastChat(new Chat.SimpleChatMessage
                         {
-                            baseToken = war
+                            baseToken = reply
                         });
                     }
                     return;
