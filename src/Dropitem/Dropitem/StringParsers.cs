@@ -18,7 +18,7 @@ namespace Dropitem
             }
             return users.FirstOrDefault(user => ReformatString(user.userName).Contains(ReformatString(text)));
         }
-        public static ItemIndex FindItemInInventroy(string text, Inventory inventory)
+        public static ItemIndex FindItemInInventory(string text, Inventory inventory)
         {
             return inventory.itemAcquisitionOrder
                 .Where(itemIndex => ReformatString(RoR2.Language.GetString(ItemCatalog.GetItemDef(itemIndex).nameToken)).Contains(ReformatString(text)))

@@ -171,7 +171,7 @@ namespace Dropitem
             }
             else
             {
-                itemIndex = StringParsers.FindItemInInventroy(args[0], inventory);
+                itemIndex = StringParsers.FindItemInInventory(args[0], inventory);
             }
 
             if (itemIndex == ItemIndex.None)
